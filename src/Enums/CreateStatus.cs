@@ -1,0 +1,7 @@
+namespace JALDERO.SPL.Enums
+{
+    public enum CreateStatus
+    {
+        Success = 1
+    }
+}

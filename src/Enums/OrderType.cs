@@ -1,0 +1,8 @@
+namespace JALDERO.SPL.Enums
+{
+    public enum OrderType
+    {
+        ASC=1,
+        DESC =2
+    }
+}
