@@ -330,7 +330,7 @@ namespace JALDERO.SPL.Factory
             else
             {
                 Type type = this.Entitys.GetType();
-                Attribute[] customAttributes = (Attribute[])type.GetCustomAttributes(true);
+                Attribute[] customAttributes = (Attribute[])type.GetCustomAttributes(typeof(Attribute), true);
                 for (int i = 0; i < customAttributes.Length; i++)
                 {
                     Attribute attribute = customAttributes[i];
@@ -358,7 +358,7 @@ namespace JALDERO.SPL.Factory
             else
             {
                 Type type = this.Entitys.GetType();
-                Attribute[] customAttributes = (Attribute[])type.GetCustomAttributes(true);
+                Attribute[] customAttributes = (Attribute[])type.GetCustomAttributes(typeof(Attribute), true);
                 for (int i = 0; i < customAttributes.Length; i++)
                 {
                     Attribute attribute = customAttributes[i];

@@ -15,7 +15,7 @@ namespace JALDERO.SPL.ORM
         public static int GetResultNum(string TableName, string where)
         {
 
-            string sql = string.Empty;
+            string sql = "select count(*) from {0} ";
 
             sql = string.Format(sql, TableName);
             if (where != "")

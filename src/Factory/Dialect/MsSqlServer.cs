@@ -353,7 +353,7 @@ namespace JALDERO.SPL.Factory.Dialect
             if (Entitys is JALDERO.DBModule.DataTableBaseEntity)
             {
                 string key = ((JALDERO.DBModule.DataTableBaseEntity)Entitys).TableGuidKey.ToString();
-                sb.Append("");
+                sb.Append(key);
             }
             else
             {
