@@ -26,7 +26,9 @@ namespace JALDERO.SPL.Tests
             user.DataContext.DbType = "";
             Assert.IsType<Access>(DialectFactory.instance(user));
             Assert.IsType<MsSqlServer>(Dialects.GetDialect(user));
+            Assert.IsType<MsSqlServer>(Dialects.GetDialect(new Note()));
             Assert.IsType<Sqlite>(DialectFactory.instance<User>());
+            Assert.IsType<Sqlite>(Dialects.GetDialect<User>());
         }
 
         [Fact]
@@ -59,6 +61,29 @@ namespace JALDERO.SPL.Tests
             Assert.Contains("update [users] Set [age] = '0',[joined] = '',[name] = 'o''neil',[role] = 'x' where id='7'", upsert);
             Assert.Contains("Else\r\nBegin\r\ninsert into [users]  ([age],[id],[joined],[name],[role])", upsert.Replace(Environment.NewLine, "\r\n"));
             Assert.Throws<Exception>(() => dialect.BuildDeleteCom(""));
+
+            Assert.True(new MsSqlServer(new User { name = "min", joined = DateTime.MinValue }).Save());
+            Assert.Null(Db.Scalar("select joined from users where name = 'min'"));
+        }
+
+        [Fact]
+        public void TextKeysAreQuotedAndNullsAndDatesKept()
+        {
+            foreach (Func<object, DialectFactory> make in new Func<object, DialectFactory>[] { e => new Sqlite(e), e => new Access(e) })
+            {
+                new DbSql().ExecuteSql("drop table if exists tags; create table tags (code text, label text, made text default 'now'); insert into tags (code, label) values ('o''neil', 'a')");
+                Assert.True(make(new Tag { code = "o'neil", label = "b" }).Update());
+                Assert.True(make(new Tag()).Save());
+                Assert.Equal("'o''neil','b'|NULL,NULL", string.Join("|", Array.ConvertAll(new DbSql().ExecuteQuery("select quote(code) || ',' || quote(label) from tags order by code desc").Select(), r => r[0])));
+            }
+            Assert.True(new MsSqlServer(new Tag { code = "o'neil", label = "c" }).Update());
+            Assert.True(new MsSqlServer(new Tag { label = "d" }).Save());
+            Assert.True(new MsSqlServer(new Tag { code = "o'neil" }).Delete());
+            Assert.Empty(new DbSql().ExecuteQuery(new Sqlite(new Tag()).SelectCommand("o'neil")).Rows);
+
+            Db.ResetUsers("ann");
+            Assert.True(new Access(new User { id = 1, name = "ann", joined = new DateTime(2024, 5, 6, 7, 8, 9) }).Update());
+            Assert.Equal("2024-05-06T07:08:09", Db.Scalar("select joined from users"));
         }
 
         [Fact]
@@ -75,6 +100,9 @@ namespace JALDERO.SPL.Tests
                 Assert.True(make(new User { id = 1 }).Delete());
                 Assert.Equal("bob", Db.Scalar("select group_concat(name) from users"));
             }
+            OracleDialect oracle = new OracleDialect(new User());
+            Assert.Equal("update users Set age = 1 where id = 2", oracle.BuildUpdateCom("age = 1", "id = 2"));
+            Assert.Equal("Select age,id,joined,name,role From users  where id='2'", oracle.SelectCommand("2"));
         }
 
         [Fact]

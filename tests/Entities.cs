@@ -25,6 +25,13 @@ namespace JALDERO.SPL.Tests
         public int amount { get; set; }
     }
 
+    [Table(TableName = "tags", Guid = "code")]
+    public class Tag : BaseEntity
+    {
+        public string code { get; set; }
+        public string label { get; set; }
+    }
+
     public class Typed : BaseEntity
     {
         public int? count { get; set; }
@@ -34,7 +41,8 @@ namespace JALDERO.SPL.Tests
         public decimal price { get; set; }
     }
 
-    /// <summary>A plain object for ReaderMapper, which maps every property.</summary>
+    /// <summary>A plain object for ReaderMapper, which maps every property, and for the dialects.</summary>
+    [Table(TableName = "notes", Guid = "id")]
     public class Note
     {
         public int id { get; set; }

@@ -59,7 +59,11 @@ namespace JALDERO.SPL.Tests
         [Fact]
         public void ReaderMapperAddsUpdatesAndDeletes()
         {
-            new JALDERO.DAL.DbSql().ExecuteSql("drop table if exists notes; create table notes (id integer primary key, text text)");
+            new JALDERO.DAL.DbSql().ExecuteSql("drop table if exists notes; create table notes (id integer primary key, text text); drop table if exists typed; create table typed (count, flag, code, at, price)");
+            Typed typed = new Typed { flag = true, code = new Guid("6f1c0a4e-2b8e-4f7e-9a51-0c2d3e4f5a6b"), at = new DateTime(2024, 5, 6, 7, 8, 9), price = 3 };
+            Assert.Equal(1, new ReaderMapper(typed) { TableName = "typed" }.Add());
+            Assert.Equal("NULL|1|6f1c0a4e-2b8e-4f7e-9a51-0c2d3e4f5a6b|2024-05-06 07:08:09|3", Db.Scalar("select quote(count) || '|' || flag || '|' || code || '|' || at || '|' || price from typed"));
+
             Note note = new Note { text = "first" };
             ReaderMapper mapper = new ReaderMapper(note) { TableName = "notes", Guid = "id" };
             Assert.Equal(1, mapper.Add());
@@ -69,6 +73,8 @@ namespace JALDERO.SPL.Tests
             Assert.Equal("it's second", Db.Scalar("select text from notes where id = 1"));
             Assert.Equal(1, mapper.Delete());
             Assert.Equal(0L, Db.Scalar("select count(*) from notes"));
+            Assert.True(JALDERO.SPL.Factory.DialectFactory.instance(new Note { text = "plain" }).Save());
+            Assert.Equal("plain", Db.Scalar("select text from notes"));
         }
 
         [Fact]

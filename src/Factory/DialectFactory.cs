@@ -26,7 +26,7 @@ namespace JALDERO.SPL.Factory
         }
     public DbSql getDbSql()
         {
-            if (null == Entitys)
+            if (!(Entitys is BaseEntity))
             {
                 return new DbSql();
             }

@@ -8,7 +8,7 @@ namespace JALDERO.SPL.Factory
         public static DialectFactory GetDialect(object entitys)
         {
             BaseEntity baseEntity = entitys as BaseEntity;
-            string text = baseEntity.DataContext.DbType;
+            string text = baseEntity == null ? null : baseEntity.DataContext.DbType;
             if (text == null || text == string.Empty)
             {
                 text = "SqlServer";
@@ -48,6 +48,10 @@ namespace JALDERO.SPL.Factory
             if (text == "Access")
             {
                 result = new Dialect.Access(entitys);
+            }
+            if (text == "Sqlite")
+            {
+                result = new Dialect.Sqlite(entitys);
             }
             if (text == "Ocrale")
             {

@@ -130,7 +130,7 @@ namespace JALDERO.SPL.ORM
         public string BuildInsertComm(Hashtable ht)
         {
             Hashtable htSql = ht;
-            if (Guid != "")
+            if (!string.IsNullOrEmpty(Guid))
             {
                 htSql.Remove(Guid);
             }
@@ -195,7 +195,7 @@ namespace JALDERO.SPL.ORM
         #region 类型转换
         private void FieldConvert(ref string Value, ref string DataType, object obj)
         {
-            Value = null;
+            Value = obj == null ? null : obj.ToString();
             DataType = "C";
             if (obj == null)
             {
@@ -208,9 +208,14 @@ namespace JALDERO.SPL.ORM
                 DataType = "N";
             }
 
+            if (obj is bool)
+            {
+                Value = (bool)obj ? "1" : "0";
+                DataType = "N";
+            }
             if (obj is DateTime)
             {
-                Value = ((DateTime)(obj)).ToString("yyyy-MM-dd");
+                Value = ((DateTime)(obj)).ToString("yyyy-MM-dd HH:mm:ss");
                 DataType = "D";
             }
             if (obj is DateTime?)
@@ -219,7 +224,7 @@ namespace JALDERO.SPL.ORM
                     Value = null;
                 else
                 {
-                    Value = ((DateTime)(obj)).ToString("yyyy-MM-dd");
+                    Value = ((DateTime)(obj)).ToString("yyyy-MM-dd HH:mm:ss");
                 }
                 DataType = "D";
             }
@@ -245,7 +250,7 @@ namespace JALDERO.SPL.ORM
             string Value = string.Empty;
             string Type = string.Empty;
             FieldConvert(ref Value, ref Type, obj);
-            return "'" + EscapeSqlValue(Value) + "'";
+            return Value == null ? "null" : "'" + EscapeSqlValue(Value) + "'";
         }
 
         private static string EscapeSqlValue(object value)
@@ -266,7 +271,7 @@ namespace JALDERO.SPL.ORM
             try
             {
                 Type objType = Obj.GetType();
-                PropertyInfo[] properties = objType.GetProperties();
+                PropertyInfo[] properties = objType.GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
                 foreach (PropertyInfo info in properties)
                 {
                     object obj1 = objType.InvokeMember(info.Name, BindingFlags.GetProperty | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly, null, Obj, null);

@@ -33,7 +33,11 @@ namespace JALDERO.SPL.Factory.Dialect
                     if (num == 0)
                     {
                         stringBuilder2.Append("[" + dictionaryEnumerator.Key.ToString() + "]");
-                        if (classField.cType == "DT")
+                        if (classField.Field == null)
+                        {
+                            stringBuilder4.Append("null");
+                        }
+                        else if (classField.cType == "DT")
                         {
                             stringBuilder4.Append("'" + ((DateTime)classField.Field).ToString("s") + "'");
                         }
@@ -84,11 +88,13 @@ namespace JALDERO.SPL.Factory.Dialect
             }
             sortedDictionary.Remove(this.GetGuid());
             int num = 0;
+            object keyValue = Globals.GetPropertyValue(this.Entitys, this.GetGuid());
+            string keyQuote = keyValue is string || keyValue is Guid ? "'" : "";
             object[] whereParts = new object[4];
             whereParts[0] = this.GetGuid();
-            whereParts[1] = "= ";
-            whereParts[2] = Globals.GetPropertyValue(this.Entitys, this.GetGuid());
-            whereParts[3] = " ";
+            whereParts[1] = "= " + keyQuote;
+            whereParts[2] = EscapeLiteral(keyValue);
+            whereParts[3] = keyQuote + " ";
             stringBuilder2.Append(string.Concat(whereParts));
             IDictionaryEnumerator dictionaryEnumerator = sortedDictionary.GetEnumerator();
             try
@@ -109,7 +115,7 @@ namespace JALDERO.SPL.Factory.Dialect
                     }
                     else
                     {
-                        stringBuilder3.Append(" = '" + EscapeLiteral(dictionaryEnumerator.Value) + "'");
+                        stringBuilder3.Append(" = '" + (dictionaryEnumerator.Value is DateTime ? ((DateTime)dictionaryEnumerator.Value).ToString("s") : EscapeLiteral(dictionaryEnumerator.Value)) + "'");
                     }
                     num++;
                 }

@@ -49,6 +49,10 @@ namespace JALDERO.SPL.Factory.Dialect
 
                 foreach (KeyValuePair<string, object> items in DefaultList)
                 {
+                    if (!SD.ContainsKey(items.Key))
+                    {
+                        continue;
+                    }
                     string defaultRecord = string.Empty;
                     if (SD[items.Key.ToString()] == null)
                     {
@@ -187,7 +191,7 @@ namespace JALDERO.SPL.Factory.Dialect
             }
 
             sbProperGet.AppendFormat("{0}  ({1})  values  ({2}) ", sb, sbProperInfo, sbProperValue);
-            return sbProperGet.ToString().Replace("'0001-01-01'", "null").Replace("'1900-01-01'", "null").Replace("[J]", "+");
+            return sbProperGet.ToString().Replace("'0001-01-01'", "null").Replace("'0001-01-01 00:00'", "null").Replace("'1900-01-01'", "null").Replace("[J]", "+");
         }
 
         public override string BuildUpdateCom()
@@ -224,6 +228,10 @@ namespace JALDERO.SPL.Factory.Dialect
 
                 foreach (KeyValuePair<string, object> items in DefaultList)
                 {
+                    if (!SD.ContainsKey(items.Key))
+                    {
+                        continue;
+                    }
                     string defaultRecord = string.Empty;
                     if (SD[items.Key.ToString()] == null)
                     {
@@ -265,9 +273,9 @@ namespace JALDERO.SPL.Factory.Dialect
 
             int i = 0;
             if (IsTableEntity)
-                whereCondition.Append(GetGuid() + "='" + (Entitys as DBModule.DataTableBaseEntity).DRow[GetGuid()] + "'");
+                whereCondition.Append(GetGuid() + "='" + Convert.ToString((Entitys as DBModule.DataTableBaseEntity).DRow[GetGuid()]).Replace("'", "''") + "'");
             else
-               whereCondition.Append(GetGuid() + "='" + Globals.GetPropertyValue(Entitys, GetGuid()) + "'");
+               whereCondition.Append(GetGuid() + "='" + Convert.ToString(Globals.GetPropertyValue(Entitys, GetGuid())).Replace("'", "''") + "'");
 
             foreach (KeyValuePair<string, object> item in SD)
             {
@@ -353,11 +361,11 @@ namespace JALDERO.SPL.Factory.Dialect
             if (Entitys is JALDERO.DBModule.DataTableBaseEntity)
             {
                 string key = ((JALDERO.DBModule.DataTableBaseEntity)Entitys).TableGuidKey.ToString();
-                sb.Append(key);
+                sb.Append(key.Replace("'", "''"));
             }
             else
             {
-                sb.Append(Globals.GetPropertyValue(Entitys, GetGuid()));
+                sb.Append(Convert.ToString(Globals.GetPropertyValue(Entitys, GetGuid())).Replace("'", "''"));
             }
 
 

@@ -103,7 +103,7 @@ namespace JALDERO.SPL.Factory.Dialect
             StringBuilder sb = new StringBuilder();
             try
             {
-                sb.AppendFormat("update [{0}] Set {1} where {2}", GetTableName(), FieldValue, condition);
+                sb.AppendFormat("update {0} Set {1} where {2}", GetTableName(), FieldValue, condition);
                 return sb.ToString();
             }
 
@@ -150,7 +150,7 @@ namespace JALDERO.SPL.Factory.Dialect
             #region 解析对象拼接语句
             //拼接语句
 
-            StringBuilder sb = new StringBuilder((string)SelectAllCommand());
+            StringBuilder sb = new StringBuilder(SelectAllCommand().Replace("[", "").Replace("]", ""));
             if (list == null)
             {
                 return sb.ToString();
@@ -181,7 +181,7 @@ namespace JALDERO.SPL.Factory.Dialect
             #region 解析对象拼接语句
             //拼接语句
             StringBuilder sb = new StringBuilder("");
-            string result = SelectAllCommand();
+            string result = SelectAllCommand().Replace("[", "").Replace("]", "");
             sb.Append(result + " ");
             sb.Append(" where ");
             sb.Append(GetGuid());

@@ -39,7 +39,7 @@ namespace JALDERO.SPL.Factory.Dialect
                 if (i == 0)
                 {
                     sbProperInfo.Append("[" + item.Key.ToString() + "]");
-                    sbProperValue.Append("'" + EscapeLiteral(item.Value) + "'");
+                    sbProperValue.Append(item.Value == null ? "null" : "'" + EscapeLiteral(item.Value) + "'");
 
                 }
                 else
@@ -73,7 +73,7 @@ namespace JALDERO.SPL.Factory.Dialect
             SD.Remove(GetGuid());//删除ID
 
             int i = 0;
-            whereCondition.Append(GetGuid() + "= " + Globals.GetPropertyValue(Entitys, GetGuid()) + " ");//设置条件
+            whereCondition.Append(GetGuid() + "= '" + EscapeLiteral(Globals.GetPropertyValue(Entitys, GetGuid())) + "' ");//设置条件
             foreach (KeyValuePair<string, object> item in SD)
             {
 
@@ -191,7 +191,7 @@ namespace JALDERO.SPL.Factory.Dialect
             sb.Append(" where ");
             sb.Append(GetGuid());
             sb.Append("=");
-            sb.Append(id);
+            sb.Append("'" + EscapeLiteral(id) + "'");
             return sb.ToString();
 
 
