@@ -13,63 +13,62 @@ namespace JALDERO.SPL.Factory.Dialect
         }
         public override string BuildInsertCom()
         {
-            StringBuilder stringBuilder = new StringBuilder("insert into " + this.GetTableName());
-            StringBuilder stringBuilder2 = new StringBuilder();
-            StringBuilder stringBuilder3 = new StringBuilder();
-            StringBuilder stringBuilder4 = new StringBuilder();
-            SortedDictionary<string, ClassField> sortedDictionary = this.ReaderSqliteAutoMapper();
-            if (sortedDictionary == null)
+            StringBuilder sb = new StringBuilder("insert into " + this.GetTableName());
+            StringBuilder sbProperInfo = new StringBuilder();
+            StringBuilder sbProperGet = new StringBuilder();
+            StringBuilder sbProperValue = new StringBuilder();
+            SortedDictionary<string, ClassField> SD = this.ReaderSqliteAutoMapper();
+            if (SD == null)
             {
                 return null;
             }
-            sortedDictionary.Remove(this.GetGuid());
-            int num = 0;
-            IDictionaryEnumerator dictionaryEnumerator = sortedDictionary.GetEnumerator();
+            SD.Remove(this.GetGuid());
+            int i = 0;
+            IDictionaryEnumerator dictionaryEnumerator = SD.GetEnumerator();
             try
             {
                 while (dictionaryEnumerator.MoveNext())
                 {
                     ClassField classField = dictionaryEnumerator.Value as ClassField;
-                    if (num == 0)
+                    if (i == 0)
                     {
-                        stringBuilder2.Append("[" + dictionaryEnumerator.Key.ToString() + "]");
+                        sbProperInfo.Append("[" + dictionaryEnumerator.Key.ToString() + "]");
                         if (classField.Field == null)
                         {
-                            stringBuilder4.Append("null");
+                            sbProperValue.Append("null");
                         }
                         else if (classField.cType == "DT")
                         {
-                            stringBuilder4.Append("'" + ((DateTime)classField.Field).ToString("s") + "'");
+                            sbProperValue.Append("'" + ((DateTime)classField.Field).ToString("s") + "'");
                         }
                         else
                         {
-                            stringBuilder4.Append("'" + EscapeLiteral(classField.Field) + "'");
+                            sbProperValue.Append("'" + EscapeLiteral(classField.Field) + "'");
                         }
                     }
                     else
                     {
-                        stringBuilder2.Append(",[" + dictionaryEnumerator.Key.ToString() + "]");
+                        sbProperInfo.Append(",[" + dictionaryEnumerator.Key.ToString() + "]");
                         if (classField.Field == null)
                         {
-                            stringBuilder4.Append(",null");
+                            sbProperValue.Append(",null");
                         }
                         else
                         {
                             if (classField.cType == "DT")
                             {
-                                DateTime dateTime = (DateTime)classField.Field;
-                                stringBuilder4.Append(",'" + dateTime.ToString("s") + "'");
+                                sbProperValue.Append(",'" + ((DateTime)classField.Field).ToString("s") + "'");
                             }
                             else
                             {
-                                stringBuilder4.Append(",'" + EscapeLiteral(classField.Field) + "'");
+                                sbProperValue.Append(",'" + EscapeLiteral(classField.Field) + "'");
                             }
                         }
                     }
-                    num++;
+                    i++;
                 }
-                stringBuilder3.AppendFormat("{0}  ({1})  values  ({2}) ", stringBuilder, stringBuilder2, stringBuilder4);
-                return stringBuilder3.ToString();
+                sbProperGet.AppendFormat("{0}  ({1})  values  ({2}) ", sb, sbProperInfo, sbProperValue);
+                return sbProperGet.ToString();
             }
             catch (Exception ex)
             {
@@ -78,49 +77,44 @@ namespace JALDERO.SPL.Factory.Dialect
         }
         public override string BuildUpdateCom()
         {
-            StringBuilder stringBuilder = new StringBuilder();
-            StringBuilder stringBuilder2 = new StringBuilder();
-            StringBuilder stringBuilder3 = new StringBuilder();
-            SortedDictionary<string, object> sortedDictionary = this.ReaderAutoMapper();
-            if (sortedDictionary == null)
+            StringBuilder sb = new StringBuilder();
+            StringBuilder whereCondition = new StringBuilder();
+            StringBuilder sbProperValue = new StringBuilder();
+            SortedDictionary<string, object> SD = this.ReaderAutoMapper();
+            if (SD == null)
             {
                 return null;
             }
-            sortedDictionary.Remove(this.GetGuid());
-            int num = 0;
+            SD.Remove(this.GetGuid());
+            int i = 0;
             object keyValue = Globals.GetPropertyValue(this.Entitys, this.GetGuid());
             string keyQuote = keyValue is string || keyValue is Guid ? "'" : "";
-            object[] whereParts = new object[4];
-            whereParts[0] = this.GetGuid();
-            whereParts[1] = "= " + keyQuote;
-            whereParts[2] = EscapeLiteral(keyValue);
-            whereParts[3] = keyQuote + " ";
-            stringBuilder2.Append(string.Concat(whereParts));
-            IDictionaryEnumerator dictionaryEnumerator = sortedDictionary.GetEnumerator();
+            whereCondition.Append(this.GetGuid() + "= " + keyQuote + EscapeLiteral(keyValue) + keyQuote + " ");
+            IDictionaryEnumerator dictionaryEnumerator = SD.GetEnumerator();
             try
             {
                 while (dictionaryEnumerator.MoveNext())
                 {
-                    if (num == 0)
+                    if (i == 0)
                     {
-                        stringBuilder3.Append("[" + dictionaryEnumerator.Key.ToString() + "]");
+                        sbProperValue.Append("[" + dictionaryEnumerator.Key.ToString() + "]");
                     }
                     else
                     {
-                        stringBuilder3.Append(",[" + dictionaryEnumerator.Key.ToString() + "]");
+                        sbProperValue.Append(",[" + dictionaryEnumerator.Key.ToString() + "]");
                     }
                     if (dictionaryEnumerator.Value == null)
                     {
-                        stringBuilder3.Append(" = null");
+                        sbProperValue.Append(" = null");
                     }
                     else
                     {
-                        stringBuilder3.Append(" = '" + (dictionaryEnumerator.Value is DateTime ? ((DateTime)dictionaryEnumerator.Value).ToString("s") : EscapeLiteral(dictionaryEnumerator.Value)) + "'");
+                        sbProperValue.Append(" = '" + (dictionaryEnumerator.Value is DateTime ? ((DateTime)dictionaryEnumerator.Value).ToString("s") : EscapeLiteral(dictionaryEnumerator.Value)) + "'");
                     }
-                    num++;
+                    i++;
                 }
-                stringBuilder.AppendFormat("update {0} Set {1} where {2}", this.GetTableName(), stringBuilder3, stringBuilder2);
-                return stringBuilder.ToString();
+                sb.AppendFormat("update {0} Set {1} where {2}", this.GetTableName(), sbProperValue, whereCondition);
+                return sb.ToString();
             }
             catch (Exception ex)
             {
@@ -129,11 +123,11 @@ namespace JALDERO.SPL.Factory.Dialect
         }
         public override string BuildUpdateCom(string FieldValue, string condition)
         {
-            StringBuilder stringBuilder = new StringBuilder();
+            StringBuilder sb = new StringBuilder();
             try
             {
-                stringBuilder.AppendFormat("update [{0}] Set {1} where {2}", this.GetTableName(), FieldValue, condition);
-                return stringBuilder.ToString();
+                sb.AppendFormat("update [{0}] Set {1} where {2}", this.GetTableName(), FieldValue, condition);
+                return sb.ToString();
             }
             catch (Exception ex)
             {
@@ -142,15 +136,15 @@ namespace JALDERO.SPL.Factory.Dialect
         }
         public override string BuildDeleteCom()
         {
-            StringBuilder stringBuilder = new StringBuilder();
-            stringBuilder.Append("delete from ");
-            stringBuilder.Append(this.GetTableName());
-            stringBuilder.Append(" where ");
-            stringBuilder.Append(this.GetGuid());
-            stringBuilder.Append(" = '");
-            stringBuilder.Append(EscapeLiteral(Globals.GetPropertyValue(this.Entitys, this.GetGuid())));
-            stringBuilder.Append("'");
-            return stringBuilder.ToString();
+            StringBuilder sb = new StringBuilder();
+            sb.Append("delete from ");
+            sb.Append(this.GetTableName());
+            sb.Append(" where ");
+            sb.Append(this.GetGuid());
+            sb.Append(" = '");
+            sb.Append(EscapeLiteral(Globals.GetPropertyValue(this.Entitys, this.GetGuid())));
+            sb.Append("'");
+            return sb.ToString();
         }
         private static string EscapeLiteral(object value)
         {
@@ -158,28 +152,28 @@ namespace JALDERO.SPL.Factory.Dialect
         }
         public override string BuildDeleteCom(string condition)
         {
-            StringBuilder stringBuilder = new StringBuilder();
-            stringBuilder.Append("delete from ");
-            stringBuilder.Append(this.GetTableName());
-            stringBuilder.Append(" where ");
-            stringBuilder.Append(condition);
-            return stringBuilder.ToString();
+            StringBuilder sb = new StringBuilder();
+            sb.Append("delete from ");
+            sb.Append(this.GetTableName());
+            sb.Append(" where ");
+            sb.Append(condition);
+            return sb.ToString();
         }
         public override string SelectCommand(IList list)
         {
-            StringBuilder stringBuilder = new StringBuilder(this.SelectAllCommand());
+            StringBuilder sb = new StringBuilder(this.SelectAllCommand());
             if (list == null)
             {
-                return stringBuilder.ToString();
+                return sb.ToString();
             }
-            IEnumerator enumerator = list.GetEnumerator();
+            IEnumerator ie = list.GetEnumerator();
             try
             {
-                while (enumerator.MoveNext())
+                while (ie.MoveNext())
                 {
-                    enumerator.Current.ToString();
+                    ie.Current.ToString();
                 }
-                return stringBuilder.ToString();
+                return sb.ToString();
             }
             catch (Exception ex)
             {
@@ -188,14 +182,13 @@ namespace JALDERO.SPL.Factory.Dialect
         }
         public override string SelectCommand(string id)
         {
-            StringBuilder stringBuilder = new StringBuilder("");
-            string text = this.SelectAllCommand();
-            stringBuilder.Append(text + " ");
-            stringBuilder.Append(" where ");
-            stringBuilder.Append(this.GetGuid());
-            stringBuilder.Append("=");
-            stringBuilder.Append(id);
-            return stringBuilder.ToString();
+            StringBuilder sb = new StringBuilder("");
+            sb.Append(this.SelectAllCommand() + " ");
+            sb.Append(" where ");
+            sb.Append(this.GetGuid());
+            sb.Append("=");
+            sb.Append(id);
+            return sb.ToString();
         }
     }
 }
