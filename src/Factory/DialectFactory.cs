@@ -24,7 +24,7 @@ namespace JALDERO.SPL.Factory
         {
             this.Entitys = entitys;
         }
-    public DbSql getDbSql()
+        public DbSql getDbSql()
         {
             if (!(Entitys is BaseEntity))
             {
@@ -33,39 +33,36 @@ namespace JALDERO.SPL.Factory
             else
             {
                 var entity = Entitys as BaseEntity;
-                if (entity != null)
-                {
-                    entity.SetConn(entity.GetTableName()); //每次获取SQL前对-entity的数据连接进行修改        
-                }       
+                entity.SetConn(entity.GetTableName()); //每次获取SQL前对-entity的数据连接进行修改
                 string connStr = entity.DataContext.DbConnention;
-                string DBType = entity.DataContext.DbType;
-                return new DbSql(connStr, DBType);
+                string dbType = entity.DataContext.DbType;
+                return new DbSql(connStr, dbType);
             }
         }
         
         public static DialectFactory instance(object entitys)
         {
             BaseEntity baseEntity = entitys as BaseEntity;
-            string text = ConfigurationSettings.AppSettings["defualtDbType"];
-            if (baseEntity != null) text = baseEntity.DataContext.DbType;
-            if (text == null || text == string.Empty)
+            string dbType = ConfigurationSettings.AppSettings["defualtDbType"];
+            if (baseEntity != null) dbType = baseEntity.DataContext.DbType;
+            if (dbType == null || dbType == string.Empty)
             {
-                text = "Access";
+                dbType = "Access";
             }
             DialectFactory result = null;
-            if (text == "SqlServer")
+            if (dbType == "SqlServer")
             {
                 result = new Dialect.MsSqlServer(entitys);
             }
-            if (text == "Access")
+            if (dbType == "Access")
             {
                 result = new Dialect.Access(entitys);
             }
-            if (text == "Sqlite")
+            if (dbType == "Sqlite")
             {
                 result = new Dialect.Sqlite(entitys);
             }
-            if (text == "Ocrale")
+            if (dbType == "Ocrale")
             {
                 result = new Dialect.Oracle(entitys);
             }
@@ -73,26 +70,26 @@ namespace JALDERO.SPL.Factory
         }
         public static DialectFactory instance<T>()
         {
-            string text = ConfigurationSettings.AppSettings["defualtDbType"];
+            string dbType = ConfigurationSettings.AppSettings["defualtDbType"];
             T entitys = Activator.CreateInstance<T>();
-            if (text == null || text == string.Empty)
+            if (dbType == null || dbType == string.Empty)
             {
-                text = "Access";
+                dbType = "Access";
             }
             DialectFactory result = null;
-            if (text == "SqlServer")
+            if (dbType == "SqlServer")
             {
                 result = new Dialect.MsSqlServer(entitys);
             }
-            if (text == "Access")
+            if (dbType == "Access")
             {
                 result = new Dialect.Access(entitys);
             }
-            if (text == "Sqlite")
+            if (dbType == "Sqlite")
             {
                 result = new Dialect.Sqlite(entitys);
             }
-            if (text == "Ocrale")
+            if (dbType == "Ocrale")
             {
                 result = new Dialect.Oracle(entitys);
             }
@@ -272,10 +269,10 @@ namespace JALDERO.SPL.Factory
         public bool Delete()
         {
             int num = 0;
-            string text = this.BuildDeleteCom();
+            string sql = this.BuildDeleteCom();
             try
             {
-                num = this.dbSql.ExecuteSql(text);
+                num = this.dbSql.ExecuteSql(sql);
                 if (num <= 0)
                 {
                     return false;
@@ -284,17 +281,17 @@ namespace JALDERO.SPL.Factory
             }
             catch (Exception ex)
             {
-                XTrace.WriteLine("消息:" + ex.Message + "/n/rSQL：" + text);
-                throw new Exception("消息:" + ex.Message + "/n/rSQL：" + text);
+                XTrace.WriteLine("消息:" + ex.Message + "/n/rSQL：" + sql);
+                throw new Exception("消息:" + ex.Message + "/n/rSQL：" + sql);
             }
         }
         public bool Delete(string condition)
         {
             int num = 0;
-            string text = this.BuildDeleteCom(condition);
+            string sql = this.BuildDeleteCom(condition);
             try
             {
-                num = this.dbSql.ExecuteSql(text);
+                num = this.dbSql.ExecuteSql(sql);
                 if (num <= 0)
                 {
                     return false;
@@ -303,8 +300,8 @@ namespace JALDERO.SPL.Factory
             }
             catch (Exception ex)
             {
-                XTrace.WriteLine("消息:" + ex.Message + "/n/rSQL：" + text);
-                throw new Exception("消息:" + ex.Message + "/n/rSQL：" + text);
+                XTrace.WriteLine("消息:" + ex.Message + "/n/rSQL：" + sql);
+                throw new Exception("消息:" + ex.Message + "/n/rSQL：" + sql);
             }
         }
 
@@ -333,8 +330,7 @@ namespace JALDERO.SPL.Factory
                 Attribute[] customAttributes = (Attribute[])type.GetCustomAttributes(typeof(Attribute), true);
                 for (int i = 0; i < customAttributes.Length; i++)
                 {
-                    Attribute attribute = customAttributes[i];
-                    TableAttribute tableAttribute = attribute as TableAttribute;
+                    TableAttribute tableAttribute = customAttributes[i] as TableAttribute;
                     if (null != tableAttribute)
                     {
                         return tableAttribute.TableName;
@@ -361,8 +357,7 @@ namespace JALDERO.SPL.Factory
                 Attribute[] customAttributes = (Attribute[])type.GetCustomAttributes(typeof(Attribute), true);
                 for (int i = 0; i < customAttributes.Length; i++)
                 {
-                    Attribute attribute = customAttributes[i];
-                    TableAttribute tableAttribute = attribute as TableAttribute;
+                    TableAttribute tableAttribute = customAttributes[i] as TableAttribute;
                     if (null != tableAttribute)
                     {
                         return tableAttribute.Guid;
@@ -393,9 +388,9 @@ namespace JALDERO.SPL.Factory
             {
                 if ((this.Entitys as DataTableBaseEntity).KeyFieldDataType == "uniqueidentifier")
                 {
-                    return Type.GetType("System.Guid");
+                    return typeof(Guid);
                 }
-                return Type.GetType("System.Int32");
+                return typeof(int);
             }
             else
             {

@@ -8,25 +8,25 @@ namespace JALDERO.SPL.Factory
         public static DialectFactory GetDialect(object entitys)
         {
             BaseEntity baseEntity = entitys as BaseEntity;
-            string text = baseEntity == null ? null : baseEntity.DataContext.DbType;
-            if (text == null || text == string.Empty)
+            string dbType = baseEntity == null ? null : baseEntity.DataContext.DbType;
+            if (dbType == null || dbType == string.Empty)
             {
-                text = "SqlServer";
+                dbType = "SqlServer";
             }
             DialectFactory result = null;
-            if (text == "SqlServer")
+            if (dbType == "SqlServer")
             {
                 result = new Dialect.MsSqlServer(entitys);
             }
-            if (text == "Access")
+            if (dbType == "Access")
             {
                 result = new Dialect.Access(entitys);
             }
-            if (text == "Sqlite")
+            if (dbType == "Sqlite")
             {
                 result = new Dialect.Sqlite(entitys);
             }
-            if (text == "Ocrale")
+            if (dbType == "Ocrale")
             {
                 result = new Dialect.Oracle(entitys);
             }
@@ -34,26 +34,26 @@ namespace JALDERO.SPL.Factory
         }
         public static DialectFactory GetDialect<T>()
         {
-            string text = ConfigurationSettings.AppSettings["DataType"];
+            string dbType = ConfigurationSettings.AppSettings["DataType"];
             T entitys = Activator.CreateInstance<T>();
-            if (text == null || text == string.Empty)
+            if (dbType == null || dbType == string.Empty)
             {
-                text = "Access";
+                dbType = "Access";
             }
             DialectFactory result = null;
-            if (text == "SqlServer")
+            if (dbType == "SqlServer")
             {
                 result = new Dialect.MsSqlServer(entitys);
             }
-            if (text == "Access")
+            if (dbType == "Access")
             {
                 result = new Dialect.Access(entitys);
             }
-            if (text == "Sqlite")
+            if (dbType == "Sqlite")
             {
                 result = new Dialect.Sqlite(entitys);
             }
-            if (text == "Ocrale")
+            if (dbType == "Ocrale")
             {
                 result = new Dialect.Oracle(entitys);
             }
