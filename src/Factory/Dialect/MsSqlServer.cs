@@ -23,10 +23,10 @@ namespace JALDERO.SPL.Factory.Dialect
 
             SortedDictionary<string, object> SD;
 
-            JALDERO.DBModule.BaseEntity logEntity = Entitys as JALDERO.DBModule.BaseEntity;
+            JALDERO.DBModule.BaseEntity entity = Entitys as JALDERO.DBModule.BaseEntity;
             bool IsTableEntity = Entitys is JALDERO.DBModule.DataTableBaseEntity;
             SortedDictionary<string, object> fieldList = new SortedDictionary<string, object>();
-            SortedDictionary<string, Object> DefaultList = ((JALDERO.DBModule.BaseEntity)Entitys).GetDefalutValueData(logEntity.GetTableName());
+            SortedDictionary<string, Object> DefaultList = entity.GetDefalutValueData(entity.GetTableName());
             if (IsTableEntity)
             {
                 SD = ((JALDERO.DBModule.DataTableBaseEntity)Entitys).GetFieldValueList();
@@ -90,7 +90,7 @@ namespace JALDERO.SPL.Factory.Dialect
             if (IsTableEntity)
             {
                 JALDERO.DBModule.DataTableBaseEntity dbObject = Entitys as JALDERO.DBModule.DataTableBaseEntity;
-                string tableKey = ((JALDERO.DBModule.BaseEntity)dbObject).TableKeyField;
+                string tableKey = dbObject.TableKeyField;
 
                 if (dbObject.FieldValue == null)
                 {
@@ -104,16 +104,16 @@ namespace JALDERO.SPL.Factory.Dialect
                 {
                     if (string.Empty == dbObject.FieldValue[tableKey].ToString())
                     {
-                        System.Guid guIDValue = System.Guid.NewGuid();
-                        dbObject.SetValue(tableKey, guIDValue);
-                        dbObject.FieldValue[tableKey] = guIDValue;
+                        Guid newKey = Guid.NewGuid();
+                        dbObject.SetValue(tableKey, newKey);
+                        dbObject.FieldValue[tableKey] = newKey;
                     }
                 }
 
 
             }
             string KeyProperty = GetGuid();
-            if (GetProgertyType(KeyProperty) == (typeof(System.Guid)))
+            if (GetProgertyType(KeyProperty) == typeof(Guid))
             {
                 Guid? fieldValue = (Guid?)GetPropertyValue(KeyProperty);
                 if (fieldValue == Guid.Empty || fieldValue == null)
@@ -202,9 +202,9 @@ namespace JALDERO.SPL.Factory.Dialect
             SortedDictionary<string, object> SD;
 
 
-            JALDERO.DBModule.BaseEntity logEntity = Entitys as JALDERO.DBModule.BaseEntity;
+            JALDERO.DBModule.BaseEntity entity = Entitys as JALDERO.DBModule.BaseEntity;
             bool IsTableEntity = Entitys is JALDERO.DBModule.DataTableBaseEntity;
-            SortedDictionary<string, Object> DefaultList = ((JALDERO.DBModule.BaseEntity)Entitys).GetDefalutValueData(logEntity.GetTableName());
+            SortedDictionary<string, Object> DefaultList = entity.GetDefalutValueData(entity.GetTableName());
             SortedDictionary<string, object> fieldList = new SortedDictionary<string, object>();
             if (IsTableEntity)
             {
@@ -399,7 +399,7 @@ namespace JALDERO.SPL.Factory.Dialect
             #region 解析对象拼接语句
             //拼接语句
 
-            StringBuilder sb = new StringBuilder((string)SelectAllCommand());
+            StringBuilder sb = new StringBuilder(SelectAllCommand());
             if (list == null)
             {
                 return sb.ToString();
@@ -430,8 +430,7 @@ namespace JALDERO.SPL.Factory.Dialect
             #region 解析对象拼接语句
             //拼接语句
             StringBuilder sb = new StringBuilder("");
-            string result = SelectAllCommand();
-            sb.Append(result + " ");
+            sb.Append(SelectAllCommand() + " ");
             sb.Append(" where ");
             sb.Append(GetGuid());
             sb.Append("=");

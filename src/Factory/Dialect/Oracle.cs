@@ -181,8 +181,7 @@ namespace JALDERO.SPL.Factory.Dialect
             #region 解析对象拼接语句
             //拼接语句
             StringBuilder sb = new StringBuilder("");
-            string result = SelectAllCommand().Replace("[", "").Replace("]", "");
-            sb.Append(result + " ");
+            sb.Append(SelectAllCommand().Replace("[", "").Replace("]", "") + " ");
             sb.Append(" where ");
             sb.Append(GetGuid());
             sb.Append("=");

@@ -155,7 +155,7 @@ namespace JALDERO.SPL.Factory.Dialect
             #region 解析对象拼接语句
             //拼接语句
 
-            StringBuilder sb = new StringBuilder((string)SelectAllCommand());
+            StringBuilder sb = new StringBuilder(SelectAllCommand());
             if (list == null)
             {
                 return sb.ToString();
@@ -186,8 +186,7 @@ namespace JALDERO.SPL.Factory.Dialect
             #region 解析对象拼接语句
             //拼接语句
             StringBuilder sb = new StringBuilder("");
-            string result = SelectAllCommand();
-            sb.Append(result + " ");
+            sb.Append(SelectAllCommand() + " ");
             sb.Append(" where ");
             sb.Append(GetGuid());
             sb.Append("=");
