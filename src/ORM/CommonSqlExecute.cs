@@ -22,16 +22,9 @@ namespace JALDERO.SPL.ORM
             {
                 sql = sql + "where " + where;
             }
-
-
-
-
-
-
             try
             {
-                int i = int.Parse((new DbSql().GetSingle(sql)).ToString());
-                return i;
+                return int.Parse(new DbSql().GetSingle(sql).ToString());
             }
             catch (Exception e)
             {

@@ -68,12 +68,9 @@ namespace JALDERO.SPL.ORM
         /// <returns></returns>
         public int Add()
         {
-            Hashtable PropertyList = new Hashtable();
-
             try
             {
-                PropertyList = ReaderAutoMapper();
-                return new DbSql().ExecuteSql(BuildInsertComm(PropertyList));
+                return new DbSql().ExecuteSql(BuildInsertComm(ReaderAutoMapper()));
             }
             catch (Exception)
             {
@@ -86,12 +83,9 @@ namespace JALDERO.SPL.ORM
         /// <returns></returns>
         public int Update()
         {
-            Hashtable PropertyList = new Hashtable();
-
             try
             {
-                PropertyList = ReaderAutoMapper();
-                return new DbSql().ExecuteSql(BuildUpdateComm(PropertyList));
+                return new DbSql().ExecuteSql(BuildUpdateComm(ReaderAutoMapper()));
             }
             catch
             {
@@ -129,10 +123,9 @@ namespace JALDERO.SPL.ORM
         /// <returns>返回Insert的SQL</returns>
         public string BuildInsertComm(Hashtable ht)
         {
-            Hashtable htSql = ht;
             if (!string.IsNullOrEmpty(Guid))
             {
-                htSql.Remove(Guid);
+                ht.Remove(Guid);
             }
             System.Collections.IDictionaryEnumerator myEnumerator = ht.GetEnumerator();
             string strKeys = string.Empty;
@@ -230,7 +223,7 @@ namespace JALDERO.SPL.ORM
             }
             if (obj is string)
             {
-                Value = ((string)obj).ToString();
+                Value = (string)obj;
                 DataType = "C";
             }
             if (obj is decimal)
@@ -274,8 +267,8 @@ namespace JALDERO.SPL.ORM
                 PropertyInfo[] properties = objType.GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
                 foreach (PropertyInfo info in properties)
                 {
-                    object obj1 = objType.InvokeMember(info.Name, BindingFlags.GetProperty | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly, null, Obj, null);
-                    PropertyList.Add(info.Name, obj1);
+                    object value = objType.InvokeMember(info.Name, BindingFlags.GetProperty | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly, null, Obj, null);
+                    PropertyList.Add(info.Name, value);
                 }
             }
             catch (Exception exp)
@@ -314,11 +307,9 @@ namespace JALDERO.SPL.ORM
         /// <returns>值</returns>
         public object GetPropertyValue(string name)
         {
-            object thevalue = null;
             try
             {
-                thevalue = Obj.GetType().InvokeMember(name, BindingFlags.GetProperty, null, Obj, null);
-                return thevalue;
+                return Obj.GetType().InvokeMember(name, BindingFlags.GetProperty, null, Obj, null);
             }
             catch (Exception exp)
             {
