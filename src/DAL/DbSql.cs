@@ -98,9 +98,9 @@ namespace JALDERO.DAL
                 cmd.Transaction = tran;
                 try
                 {
-                    int num = cmd.ExecuteNonQuery();
+                    int rows = cmd.ExecuteNonQuery();
                     tran.Commit();
-                    return num;
+                    return rows;
                 }
                 catch
                 {
