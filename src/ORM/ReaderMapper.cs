@@ -190,11 +190,6 @@ namespace JALDERO.SPL.ORM
         {
             Value = obj == null ? null : obj.ToString();
             DataType = "C";
-            if (obj == null)
-            {
-                Value = null;
-                DataType = "C";
-            }
             if (obj is int)
             {
                 Value = ((int)obj).ToString();
